@@ -75,7 +75,7 @@ namespace WellaZo.Views
             // The cast gives null if the item is not a PMS_Conversion. The next line then throws.
             selectedRef = args.SelectedItem as PMS_Conversion;
 			sender.Text = selectedRef.COLOR_NAME;
-            lblResult.Text = "MP" + selectedRef.IXVOTRA_NUMBER;
+            lblResult.Text = "MP" + selectedRef.MPC_NUMBER;
             resultCard.IsVisible = true;
         }
 
@@ -98,7 +98,7 @@ namespace WellaZo.Views
                 }
 
                 sender.Text = selectedRef.COLOR_NAME;
-                lblResult.Text = "MP" + selectedRef.IXVOTRA_NUMBER;
+                lblResult.Text = "MP" + selectedRef.MPC_NUMBER;
                 resultCard.IsVisible = true;
             }
         }

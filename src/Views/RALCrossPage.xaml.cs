@@ -79,7 +79,7 @@ namespace WellaZo.Views
             selectedRef = args.SelectedItem as RAL_Conversion;
             sender.Text = selectedRef.COLOR_ID_NUMBER;
             // The in-house number is shown with an "MP" prefix.
-            lblResult.Text = "MP" + selectedRef.IXVOTRA_NUMBER;
+            lblResult.Text = "MP" + selectedRef.MPC_NUMBER;
             resultCard.IsVisible = true;
         }
 
@@ -101,7 +101,7 @@ namespace WellaZo.Views
                 }
 
                 sender.Text = selectedRef.COLOR_ID_NUMBER;
-                lblResult.Text = "MP" + selectedRef.IXVOTRA_NUMBER;
+                lblResult.Text = "MP" + selectedRef.MPC_NUMBER;
                 resultCard.IsVisible = true;
             }
         }

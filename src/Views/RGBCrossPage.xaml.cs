@@ -84,8 +84,8 @@ namespace WellaZo.Views
             }
             else
             {
-                // The displayed paint number is IXVOTRA_NUMBER with "MP" in front.
-                lblResult.Text = "MP" + selectedRef.IXVOTRA_NUMBER;
+                // The displayed paint number is MPC_NUMBER with "MP" in front.
+                lblResult.Text = "MP" + selectedRef.MPC_NUMBER;
                 resultCard.IsVisible = true;
             }
         }
