@@ -1,0 +1,15 @@
+using Xunit;
+
+namespace WellaZo.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void FirstStartShowsTheLoginPage()
+        {
+            var screen = new PhoneRun().Run();
+
+            Assert.StartsWith("== Login ==\n[txtEmail: <Email>]\n[txtPassword: <Password>]\n(Login)\n(Forgot Password)\n(Register)\n", screen);
+        }
+    }
+}
