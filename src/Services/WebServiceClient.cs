@@ -23,7 +23,10 @@ namespace WellaZo.Services
     public class WebServiceClient
     {
         RestClient rest;
-        string url = "https://api.colorchart.example/";
+        /// <summary>
+        /// The service's base address, read when the shared client is first built.
+        /// </summary>
+        public static string BaseUrl = "https://api.colorchart.example/";
 
         string api_user = "API_USER_PLACEHOLDER";
         string api_key = "API_KEY_PLACEHOLDER";
@@ -52,7 +55,7 @@ namespace WellaZo.Services
         {
             var cookies = new CookieContainer();
             // Endpoint paths below are relative to this base address.
-            rest = new RestClient(url)
+            rest = new RestClient(BaseUrl)
             {
                 Authenticator = new HttpBasicAuthenticator(api_user, api_key),
                 CookieContainer = cookies

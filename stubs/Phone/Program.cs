@@ -22,6 +22,10 @@ namespace Phone
             // A phone gives each app its own Documents folder; LocalDatabase keeps mpc.db there.
             Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
 
+            // The web service's base address, when given.
+            if (args.Length > 0)
+                WellaZo.Services.WebServiceClient.BaseUrl = args[0];
+
             loop = new MainLoop();
             SynchronizationContext.SetSynchronizationContext(loop);
             Device.PlatformServices = new PlatformServices(loop);

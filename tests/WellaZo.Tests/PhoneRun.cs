@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace WellaZo.Tests
@@ -13,15 +14,16 @@ namespace WellaZo.Tests
     public class PhoneRun
     {
         public static readonly string Root = FindRoot();
-        static readonly string Configuration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
+        public static readonly string Configuration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
 
         public string Home { get; } = Directory.CreateTempSubdirectory("wellazo-phone-").FullName;
         public string ServerUrl { get; set; }
 
         /// <summary>
-        /// Starts the app, takes the actions and quits; returns the whole transcript.
+        /// Starts the app, takes the actions and quits. Returns what it printed at the start and
+        /// then after each action: alerts and device lines, then the screen.
         /// </summary>
-        public string Run(params string[] actions)
+        public string[] Run(params string[] actions)
         {
             var start = new ProcessStartInfo("dotnet")
             {
@@ -40,19 +42,9 @@ namespace WellaZo.Tests
             var output = phone.StandardOutput.ReadToEnd();
             phone.WaitForExit();
             Assert.True(phone.ExitCode == 0, output + error.Result);
-            return output;
-        }
-
-        /// <summary>
-        /// The last screen printed after the given action: alerts and device lines first, then the page.
-        /// </summary>
-        public static string After(string transcript, string action)
-        {
-            int at = transcript.LastIndexOf("> " + action + "\n");
-            Assert.True(at >= 0, "no action " + action + " in\n" + transcript);
-            var rest = transcript.Substring(at + action.Length + 3);
-            int next = rest.IndexOf("\n> ");
-            return next < 0 ? rest : rest.Substring(0, next + 1);
+            var after = Regex.Split(output, "^> .*\n", RegexOptions.Multiline);
+            Assert.True(after.Length == actions.Length + 2, output + error.Result);
+            return after.Take(actions.Length + 1).ToArray();
         }
 
         static string FindRoot()
