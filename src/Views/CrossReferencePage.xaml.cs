@@ -273,7 +273,7 @@ namespace WellaZo.Views
 
         private void Web_Tapped(object sender, EventArgs e)
         {
-            MenuSelected("IXVOTRA on the Web");
+            MenuSelected("MPC on the Web");
         }
 
         private void Contact_Tapped(object sender, EventArgs e)

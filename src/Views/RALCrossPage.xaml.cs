@@ -300,7 +300,7 @@ namespace WellaZo.Views
 
         void Web_Tapped(object sender, EventArgs e)
         {
-            MenuSelected("IXVOTRA on the Web");
+            MenuSelected("MPC on the Web");
         }
 
         void Contact_Tapped(object sender, EventArgs e)

@@ -112,7 +112,7 @@ namespace Phone
 
         /// <summary>
         /// What the phone's native controls ask for: text 8 wide a character and 20 high a line,
-        /// input boxes and buttons 40 high, a list 300 high.
+        /// input boxes and buttons 40 high.
         /// </summary>
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
         {
@@ -124,8 +124,6 @@ namespace Phone
                     return new SizeRequest(new Size(Math.Min(textWidth, width), 20 * Math.Max(1, Math.Ceiling(textWidth / width))));
                 case Button button:
                     return new SizeRequest(new Size((button.Text ?? "").Length * 8 + 32, 40));
-                case ItemsView _:
-                    return new SizeRequest(new Size(width, 300));
                 case Image image:
                     return new SizeRequest(image.Source == null ? Size.Zero : new Size(100, 100));
                 default:
@@ -146,6 +144,15 @@ namespace Phone
         }
 
         public void QuitApplication() => Environment.Exit(0);
+    }
+
+    class PhoneDeviceInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => new Size(Screen.Width, Screen.Height);
+
+        public override Size ScaledScreenSize => PixelScreenSize;
+
+        public override double ScalingFactor => 1;
     }
 
     class SystemResources : ISystemResourcesProvider

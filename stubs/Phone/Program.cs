@@ -29,6 +29,7 @@ namespace Phone
             loop = new MainLoop();
             SynchronizationContext.SetSynchronizationContext(loop);
             Device.PlatformServices = new PlatformServices(loop);
+            Device.Info = new PhoneDeviceInfo();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             Device.SetIdiom(TargetIdiom.Phone);
 

@@ -15,9 +15,9 @@ namespace WellaZo.Tests
 
         PhoneRun Phone() => new PhoneRun { ServerUrl = server.Url };
 
-        static string NewEmail() => "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        public static string NewEmail() => "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
 
-        static string[] Register(string email, string password, string confirm)
+        public static string[] Register(string email, string password, string confirm)
         {
             return new[]
             {
@@ -26,7 +26,7 @@ namespace WellaZo.Tests
             };
         }
 
-        static string[] Login(string email, string password)
+        public static string[] Login(string email, string password)
         {
             return new[] { "type txtEmail " + email, "type txtPassword " + password, "tap Login" };
         }
