@@ -98,6 +98,7 @@ namespace Phone
             switch (Named(name))
             {
                 case Entry entry:
+                    entry.Focus();
                     entry.Text = text;
                     break;
                 case AutoSuggestBox box:

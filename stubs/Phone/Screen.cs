@@ -20,6 +20,8 @@ namespace Phone
         // Suggestion lists close once a suggestion is chosen or the query submitted, and open
         // again when the user types.
         readonly HashSet<AutoSuggestBox> closedSuggestions = new HashSet<AutoSuggestBox>();
+        readonly HashSet<VisualElement> focusable = new HashSet<VisualElement>();
+        VisualElement focused;
         Page root;
 
         public Page Shown { get; private set; }
@@ -59,7 +61,16 @@ namespace Phone
                 page.SendAppearing();
             }
             foreach (var v in Descendants(Shown).OfType<VisualElement>())
+            {
                 v.IsPlatformEnabled = true;
+                // The keyboard's focus goes where Focus() asks, as a renderer grants it.
+                if ((v is Entry || v is Button) && focusable.Add(v))
+                    v.FocusChangeRequested += (sender, args) =>
+                    {
+                        focused = args.Focus ? v : focused == v ? null : focused;
+                        args.Result = true;
+                    };
+            }
             loop.RunUntilIdle();
         }
 
@@ -72,7 +83,7 @@ namespace Phone
                 if (view.TranslationY != 0)
                     lines.Add((y, $"~ {NameOf(view) ?? view.GetType().Name} moved by {view.TranslationY:0}"));
                 foreach (var text in Show(view))
-                    lines.Add((y, text));
+                    lines.Add((y, view == focused ? "*" + text : text));
             }
             Console.WriteLine($"== {(string.IsNullOrEmpty(Shown.Title) ? Shown.GetType().Name : Shown.Title)} ==");
             foreach (var line in lines.OrderBy(l => Math.Round(l.Y)))
