@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using dotMorten.Xamarin.Forms;
 using WellaZo;
+using WellaZo.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -24,7 +25,7 @@ namespace Phone
 
             // The web service's base address, when given.
             if (args.Length > 0)
-                WellaZo.Services.WebServiceClient.BaseUrl = args[0];
+                WebServiceClient.BaseUrl = args[0];
 
             loop = new MainLoop();
             SynchronizationContext.SetSynchronizationContext(loop);

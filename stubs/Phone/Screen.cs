@@ -22,7 +22,6 @@ namespace Phone
         readonly HashSet<AutoSuggestBox> closedSuggestions = new HashSet<AutoSuggestBox>();
         readonly HashSet<VisualElement> focusable = new HashSet<VisualElement>();
         VisualElement focused;
-        Page root;
 
         public Page Shown { get; private set; }
 
@@ -48,11 +47,10 @@ namespace Phone
                 var page = app.MainPage;
                 while (page is IPageContainer<Page> container && container.CurrentPage != null)
                     page = container.CurrentPage;
-                if (page == Shown && app.MainPage == root)
+                if (page == Shown)
                     break;
                 Shown?.SendDisappearing();
                 Shown = page;
-                root = app.MainPage;
                 for (Element e = page; e is Page p; e = e.Parent)
                 {
                     p.IsPlatformEnabled = true;
