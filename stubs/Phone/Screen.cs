@@ -96,10 +96,10 @@ namespace Phone
                     yield return label.Text;
                     break;
                 case Entry entry:
-                    yield return $"[{NameOf(entry)}: {(string.IsNullOrEmpty(entry.Text) ? "<" + entry.Placeholder + ">" : entry.Text)}]";
+                    yield return Box(entry, entry.Text, entry.Placeholder);
                     break;
                 case AutoSuggestBox box:
-                    yield return $"[{NameOf(box)}: {(string.IsNullOrEmpty(box.Text) ? "<" + box.PlaceholderText + ">" : box.Text)}]";
+                    yield return Box(box, box.Text, box.PlaceholderText);
                     int n = 0;
                     foreach (var item in Suggestions(box) ?? new object[0])
                         yield return $"  {++n}. {item}";
@@ -123,6 +123,14 @@ namespace Phone
                     }
                     break;
             }
+        }
+
+        /// <summary>
+        /// An input box as [NAME: text], with the placeholder in angle brackets when empty.
+        /// </summary>
+        string Box(Element box, string text, string placeholder)
+        {
+            return $"[{NameOf(box)}: {(string.IsNullOrEmpty(text) ? "<" + placeholder + ">" : text)}]";
         }
 
         /// <summary>

@@ -17,7 +17,15 @@ namespace WellaZo.Tests
             phone = loggedIn.Phone;
         }
 
-        string[] In(string section, params string[] actions) => phone.Run(LoggedIn.Menu(section).Concat(actions).ToArray()).Skip(LoggedIn.Menu(section).Length).ToArray();
+        /// <summary>
+        /// Opens the section from Home's menu, takes the actions there, and returns the section's
+        /// screen followed by what came after each action.
+        /// </summary>
+        string[] In(string section, params string[] actions)
+        {
+            var menu = LoggedIn.Menu(section);
+            return phone.Run(menu.Concat(actions).ToArray()).Skip(menu.Length).ToArray();
+        }
 
         [Fact]
         public void ChipSearchListsTheChipsAsYouTypeAndOnReturn()
