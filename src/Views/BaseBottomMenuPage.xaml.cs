@@ -58,7 +58,7 @@ namespace WellaZo.Views
 
                 case GestureStatus.Completed:
 
-                    // Stores where the sheet sits so the next drag's TotalY builds on it.
+                    // Stores where the sheet sits, from which the snap target is worked out.
                     y = bottomSheet.TranslationY;
 
                     // Math.Min(0, 0 - 1000) is -1000, so a snap target never goes above -1000.
@@ -76,7 +76,7 @@ namespace WellaZo.Views
                         bottomSheet.TranslateTo(bottomSheet.X, state, 250, Easing.SpringOut);
                     }
 
-                    y = bottomSheet.TranslationY;
+                    y = state;
                     break;
             }
         }
@@ -133,6 +133,7 @@ namespace WellaZo.Views
             double state = Math.Max(Math.Min(0, 0 - 1000), -Math.Abs(getProportionCoordinate(0.00)));
 
             bottomSheet.TranslateTo(bottomSheet.X, state, 450, Easing.SpringOut);
+            y = state;
 
             menuIsOpen = false;
         }
@@ -142,6 +143,7 @@ namespace WellaZo.Views
             double state = Math.Max(Math.Min(0, 0 - 1000), -Math.Abs(getProportionCoordinate(0.5)));
 
             bottomSheet.TranslateTo(bottomSheet.X, state, 150, Easing.SpringIn);
+            y = state;
 
             menuIsOpen = true;
         }

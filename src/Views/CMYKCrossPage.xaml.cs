@@ -170,9 +170,8 @@ namespace WellaZo.Views
                         bottomSheet.TranslateTo(bottomSheet.X, closest, 250, Easing.SpringOut);
                     }
 
-                    // TranslateTo is not awaited, so this reads the translation while the snap
-                    // animation may still be running.
-                    y = bottomSheet.TranslationY;
+                    // The next drag builds on the lock the sheet snaps to.
+                    y = closest;
                     break;
             }
         }
@@ -232,6 +231,7 @@ namespace WellaZo.Views
             double minimized = Math.Max((Math.Min(0, -1000)), -Math.Abs(getProportionCoordinate(0)));
 
             bottomSheet.TranslateTo(bottomSheet.X, minimized, 450, Easing.SpringOut);
+            y = minimized;
             menuIsOpen = false;
         }
 
@@ -240,6 +240,7 @@ namespace WellaZo.Views
             // Raises the sheet to half the page height, the middle lock.
             double first = Math.Max((Math.Min(0, -1000)), -Math.Abs(getProportionCoordinate(.5)));
             bottomSheet.TranslateTo(bottomSheet.X, first, 150, Easing.SpringIn);
+            y = first;
             menuIsOpen = true;
         }
 

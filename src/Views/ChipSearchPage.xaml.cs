@@ -125,9 +125,8 @@ namespace WellaZo.Views
                     {
                         bottomSheet.TranslateTo(bottomSheet.X, closestLockCoordinates, 250, Easing.SpringOut);
                     }
-                    // TranslateTo is not awaited, so this reads the position as the spring
-                    // animation starts rather than where it stops.
-                    y = bottomSheet.TranslationY;
+                    // The next drag builds on the lock the sheet snaps to.
+                    y = closestLockCoordinates;
                     break;
             }
         }
@@ -183,6 +182,7 @@ namespace WellaZo.Views
             // Proportion 0 gives 0, so the sheet goes back to its resting spot.
             var closedTranslation = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0)));
             bottomSheet.TranslateTo(bottomSheet.X, closedTranslation, 450, Easing.SpringOut);
+            y = closedTranslation;
             menuIsOpen = false;
         }
 
@@ -191,6 +191,7 @@ namespace WellaZo.Views
             // Opening always uses the middle lock point, half the page height.
             var openedTranslation = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(.5)));
             bottomSheet.TranslateTo(bottomSheet.X, openedTranslation, 150, Easing.SpringIn);
+            y = openedTranslation;
             menuIsOpen = true;
         }
 

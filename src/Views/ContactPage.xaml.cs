@@ -112,9 +112,8 @@ namespace WellaZo.Views
                     {
                         bottomSheet.TranslateTo(bottomSheet.X, closestLockState, 250, easing: Easing.SpringOut);
                     }
-                    // TranslateTo is not awaited, so this reads the translation before the
-                    // animation ends, while the Running case builds on y.
-                    y = bottomSheet.TranslationY;
+                    // The next drag builds on the lock the sheet snaps to.
+                    y = closestLockState;
                     break;
             }
         }
@@ -170,6 +169,7 @@ namespace WellaZo.Views
             // page.
             double newY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0)));
             bottomSheet.TranslateTo(bottomSheet.X, newY, 450, easing: Easing.SpringOut);
+            y = newY;
             menuIsOpen = false;
         }
 
@@ -179,6 +179,7 @@ namespace WellaZo.Views
             // state.
             double newY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0.5)));
             bottomSheet.TranslateTo(bottomSheet.X, newY, 150, easing: Easing.SpringIn);
+            y = newY;
             menuIsOpen = true;
         }
         void MenuSelected(string item)

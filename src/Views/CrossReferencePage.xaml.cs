@@ -158,9 +158,8 @@ namespace WellaZo.Views
                     {
                         bottomSheet.TranslateTo(bottomSheet.X, closestLockTranslationY, 250, Easing.SpringOut);
                     }
-                    // TranslateTo is not awaited, so this still reads the offset from before the
-                    // snap, not the snapped one.
-                    y = bottomSheet.TranslationY;
+                    // The next drag builds on the lock the sheet snaps to.
+                    y = closestLockTranslationY;
                     break;
             }
         }
@@ -219,6 +218,7 @@ namespace WellaZo.Views
             // getProportionCoordinate(0) is 0, so this returns the sheet to its resting offset.
             double translationY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0)));
             bottomSheet.TranslateTo(bottomSheet.X, translationY, 450, Easing.SpringOut);
+            y = translationY;
             menuIsOpen = false;
         }
 
@@ -227,6 +227,7 @@ namespace WellaZo.Views
             // Opens to half the page height, which is the same as the middle lock state.
             double translationY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0.50)));
             bottomSheet.TranslateTo(bottomSheet.X, translationY, 150, Easing.SpringIn);
+            y = translationY;
             menuIsOpen = true;
         }
 

@@ -95,7 +95,7 @@ namespace WellaZo.Views
 
 					}
 
-					y = bottomSheet.TranslationY;
+					y = returnToY;
 					break;
 			}
 		}
@@ -150,6 +150,7 @@ namespace WellaZo.Views
 			var returnToY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0.0)));
 
 			bottomSheet.TranslateTo(bottomSheet.X, returnToY, 450, Easing.SpringOut);
+			y = returnToY;
 			menuIsOpen = false;
 		}
 
@@ -158,6 +159,7 @@ namespace WellaZo.Views
 			var returnToY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0.5)));
 
 			bottomSheet.TranslateTo(bottomSheet.X, returnToY, 150, Easing.SpringIn);
+			y = returnToY;
 			menuIsOpen = true;
 		}
 

@@ -165,7 +165,7 @@ namespace WellaZo.Views
                         bottomSheet.TranslateTo(bottomSheet.X, maxY, 250, Easing.SpringOut);
 
                     }
-                    y = bottomSheet.TranslationY;
+                    y = maxY;
                     break;
             }
         }
@@ -243,6 +243,7 @@ namespace WellaZo.Views
             double maxY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0.0)));
 
             bottomSheet.TranslateTo(bottomSheet.X, maxY, 450, Easing.SpringOut);
+            y = maxY;
             menuIsOpen = false;
         }
         //-------------------------------------
@@ -253,6 +254,7 @@ namespace WellaZo.Views
             double maxY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0.5)));
 
             bottomSheet.TranslateTo(bottomSheet.X, maxY, 150, Easing.SpringIn);
+            y = maxY;
             menuIsOpen = true;
         }
 

@@ -144,7 +144,7 @@ namespace WellaZo.Views
                     }
                            
 
-                    y = bottomSheet.TranslationY;
+                    y = calcY;
                     break;
             }
         }
@@ -207,6 +207,7 @@ namespace WellaZo.Views
             // Uses the same clamp as the pan handler, so the closed position matches lock state 0.
             var newY = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0)));
             bottomSheet.TranslateTo(bottomSheet.X, newY, 450, Easing.SpringOut);
+            y = newY;
             menuIsOpen = false;
         }
 
@@ -215,6 +216,7 @@ namespace WellaZo.Views
             // Opens to the middle lock state. For Height 800 that is -400.
             var newY = Math.Max(Math.Min(0.0, -1000), -Math.Abs(getProportionCoordinate(0.5)));
             bottomSheet.TranslateTo(bottomSheet.X, newY, 150, Easing.SpringIn);
+            y = newY;
             menuIsOpen = true;
         }
 

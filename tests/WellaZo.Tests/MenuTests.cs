@@ -43,6 +43,28 @@ namespace WellaZo.Tests
         }
 
         [Fact]
+        public void EachSectionPageDragsOnFromWhereTheSheetSettled()
+        {
+            // A drag of -150 snaps back to 0, so the next -100 stays closed; the hamburger opens
+            // to -320, so a drag of -50 from there stays half open.
+            var actions = new List<string>();
+            var ends = new List<int>();
+            foreach (var section in new[] { "SOC Chip Search", "PMS", "RAL", "RGB", "CMYK", "Contact Us", "Home" })
+            {
+                actions.AddRange(LoggedIn.Menu(section).Concat(new[] { "drag -150", "drag -100", "tap hamburger.png", "drag -50", "tap hamburger.png" }));
+                ends.Add(actions.Count);
+            }
+
+            var screens = phone.Run(actions.ToArray());
+
+            foreach (var end in ends)
+            {
+                Assert.DoesNotContain("moved by", screens[end - 3]);
+                Assert.Contains("~ bottomSheet moved by -320\n", screens[end - 1]);
+            }
+        }
+
+        [Fact]
         public void CrossReferenceShowsAndHidesItsRows()
         {
             var screens = phone.Run("tap hamburger.png", "tap Cross Reference", "tap Cross Reference");
