@@ -53,6 +53,8 @@ namespace WellaZo.Views
             var chip = list.SelectedItem as SOC_Chip;
             if (chip == null)
                 return;
+            // Cleared so the same chip can be tapped again; that null pass returns above.
+            list.SelectedItem = null;
 
             Navigation.PushAsync(new NavigationPage(new ColorPreviewPage(chip)));
         }

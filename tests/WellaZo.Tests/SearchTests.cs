@@ -44,12 +44,14 @@ namespace WellaZo.Tests
         [Fact]
         public void PickingAChipPreviewsItsColourAndBackReturnsToTheList()
         {
-            var screens = In("SOC Chip Search", "type search Red", "pick 2", "back", "pick 1");
+            var screens = In("SOC Chip Search", "type search Red", "pick 2", "back", "pick 1", "back", "pick 1");
 
             Assert.Equal("== ColorPreviewPage ==\n<image overlay1.png, background #A01414>\n", screens[2]);
             Assert.Contains($"== SOC Chip Search ==\n", screens[3]);
             Assert.Contains($"2. {DeepRed}\n", screens[3]);
             Assert.Equal("== ColorPreviewPage ==\n<image none, background #EB220B>\n", screens[4]);
+            // The same chip opens again.
+            Assert.Equal(screens[4], screens[6]);
         }
 
         [Fact]
