@@ -74,9 +74,9 @@ namespace WellaZo.Views
             // Builds the key as "R <red> G <green> B <blue>", for example "R 12 G 3 B 45". Empty
             // fields stay in as blanks, giving "R  G  B ".
             var searchTerm = "R " + txtRed.Text + " G " + txtGreen.Text + " B " + txtBlue.Text;
-            // Matches with Contains on upper-cased text, not equality, and takes the first record
-            // whose COLOR_ID_NUMBER includes the key. The list is loaded once in the constructor.
-            selectedRef = crossReferences.Where(res => res.COLOR_ID_NUMBER.ToUpper().Contains(searchTerm.ToUpper())).FirstOrDefault();
+            // Matches the whole COLOR_ID_NUMBER on upper-cased text, so blue 4 does not find B 45.
+            // The list is loaded once in the constructor.
+            selectedRef = crossReferences.Where(res => res.COLOR_ID_NUMBER.ToUpper() == searchTerm.ToUpper()).FirstOrDefault();
             if (selectedRef == null)
             {
                 lblResult.Text = "Not Found. Please reach out to us using the Contact Us page.";

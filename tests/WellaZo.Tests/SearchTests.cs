@@ -120,11 +120,13 @@ namespace WellaZo.Tests
         }
 
         [Fact]
-        public void RgbMatchesAPartOfAnIdWhileCmykMatchesTheWholeId()
+        public void RgbAndCmykMatchTheWholeId()
         {
-            var rgb = In("RGB", "type txtRed 0", "type txtGreen 51", "type txtBlue 16", "tap Search");
+            // Blue 16 is only the start of Ocean Blue's B 160.
+            var rgb = In("RGB", "type txtRed 0", "type txtGreen 51", "type txtBlue 16", "tap Search", "type txtBlue 160", "tap Search");
             var cmyk = In("CMYK", "type txtCyan 0", "type txtMagenta 0", "type txtYellow 0", "type txtBlack 10", "tap Search", "type txtBlack 100", "tap Search");
 
+            Assert.Contains("(Clear)\n" + NotFound + "\n", rgb[4]);
             Assert.Contains("(Clear)\nMP45\n", rgb[^1]);
             Assert.Contains("(Clear)\n" + NotFound + "\n", cmyk[5]);
             Assert.Contains("(Clear)\nMP99\n", cmyk[^1]);
