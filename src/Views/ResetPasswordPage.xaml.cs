@@ -84,7 +84,6 @@ namespace WellaZo.Views
             }
 
 
-            Application.Current.MainPage.Navigation.PopToRootAsync();
         }
 
     }

@@ -103,12 +103,13 @@ namespace WellaZo.Tests
             var phone = Phone();
             phone.Run(Register(email, "secret", "secret").Concat(new[] { "tap Forgot Password", "type txtEmail " + email, "tap Request Code" }).ToArray());
             var code = server.MailedCode(email);
-            string[] Reset(string token) => new[] { "tap Forgot Password", "tap Reset Password", "type txtToken " + token, "type txtPassword fresh", "type txtConfirm fresh", "tap Reset Password" };
+            var reset = new[] { "tap Forgot Password", "tap Reset Password", "type txtToken 000000", "type txtPassword fresh", "type txtConfirm fresh", "tap Reset Password" };
 
-            var screens = phone.Run(Reset("000000").Concat(Reset(code)).Concat(Login(email, "fresh")).ToArray());
+            // After the error the page stays, so the code can be corrected.
+            var screens = phone.Run(reset.Concat(new[] { "type txtToken " + code, "tap Reset Password" }).Concat(Login(email, "fresh")).ToArray());
 
-            Assert.Contains("ALERT Error: Password reset code invalid.", screens[6]);
-            Assert.Contains("ALERT Success: Password reset. [OK]\n== Login ==", screens[12]);
+            Assert.Contains("ALERT Error: Password reset code invalid. Password reset code was entered incorrectly or has expired. [OK]\n== Reset Password ==", screens[6]);
+            Assert.Contains("ALERT Success: Password reset. [OK]\n== Login ==", screens[8]);
             Assert.Contains("\n== Home ==\n", screens[^1]);
         }
     }
