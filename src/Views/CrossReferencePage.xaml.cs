@@ -82,8 +82,8 @@ namespace WellaZo.Views
         private void AutoSuggestBox_QuerySubmitted(dotMorten.Xamarin.Forms.AutoSuggestBox sender, dotMorten.Xamarin.Forms.AutoSuggestBoxQuerySubmittedEventArgs args)
         {
             // A submit that carries a chosen suggestion is skipped here because SuggestionChosen
-            // has already shown the result.
-            if (args.ChosenSuggestion == null)
+            // has already shown the result, and an empty box shows nothing.
+            if (args.ChosenSuggestion == null && !string.IsNullOrEmpty(sender.Text))
             {
                 // Enter without a chosen suggestion takes the first match in list order, not the
                 // top-ranked suggestion.

@@ -85,8 +85,9 @@ namespace WellaZo.Views
 
         private void AutoSuggestBox_QuerySubmitted(AutoSuggestBox sender, AutoSuggestBoxQuerySubmittedEventArgs args)
         {
-            // When a suggestion was chosen, SuggestionChosen has already filled the result.
-            if (args.ChosenSuggestion == null)
+            // When a suggestion was chosen, SuggestionChosen has already filled the result; an
+            // empty box shows nothing.
+            if (args.ChosenSuggestion == null && !String.IsNullOrEmpty(sender.Text))
             {
                 // Submitting typed text takes the first entry that contains it, not an exact
                 // match.
