@@ -104,9 +104,9 @@ namespace WellaZo.Services
 
         void MigrateDatabase()
         {
-            // Read the user row before overwriting, since the copy below replaces the file under
-            // the open connection.
+            // Read the user row and close the connection before the copy below replaces its file.
             UserInfo user = GetUserInfo();
+            database.Close();
 
             var assembly = Assembly.GetExecutingAssembly();
             using (Stream stream = assembly.GetManifestResourceStream("WellaZo.mpc.db"))
