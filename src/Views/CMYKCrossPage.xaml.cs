@@ -96,7 +96,7 @@ namespace WellaZo.Views
             string searchTerm = "C " + txtCyan.Text + " M " + txtMagenta.Text + " Y " + txtYellow.Text + " K " + txtBlack.Text;
             // Comparison ignores case only; the query is lazy, so a null COLOR_ID_NUMBER throws
             // inside FirstOrDefault, which the catch turns into "not found".
-            var results = from CMYK_Conversion res in crossReferences
+            var results = from res in crossReferences
                           where res.COLOR_ID_NUMBER.ToUpper() == searchTerm.ToUpper()
                           select res;
             try

@@ -87,8 +87,7 @@ namespace WellaZo.Views
             {
                 // Enter without a chosen suggestion takes the first match in list order, not the
                 // top-ranked suggestion.
-                var pmsSelected = crossReferences.Where(res => res.COLOR_NAME.ToUpper().Contains(sender.Text.ToUpper())).FirstOrDefault();
-                selectedRef = pmsSelected;
+                selectedRef = crossReferences.Where(res => res.COLOR_NAME.ToUpper().Contains(sender.Text.ToUpper())).FirstOrDefault();
 
                 if (selectedRef == null)
                 {

@@ -91,8 +91,7 @@ namespace WellaZo.Views
             {
                 // Submitting typed text takes the first entry that contains it, not an exact
                 // match.
-                var xref = crossReferences.Where(res => res.COLOR_ID_NUMBER.ToUpper().Contains(sender.Text.ToUpper())).FirstOrDefault();
-                selectedRef = xref;
+                selectedRef = crossReferences.Where(res => res.COLOR_ID_NUMBER.ToUpper().Contains(sender.Text.ToUpper())).FirstOrDefault();
 
                 if (selectedRef == null)
                 {

@@ -95,7 +95,7 @@ namespace WellaZo.Views
             UserDialogs.Instance.ShowLoading();
             // RegisterUser is run on a worker thread so the loading dialog stays responsive; a
             // null result is treated as the server being unreachable.
-            var response = await System.Threading.Tasks.Task.Factory.StartNew(() => WebServiceClient.Current.RegisterUser(model.Register));
+            var response = await Task.Factory.StartNew(() => WebServiceClient.Current.RegisterUser(model.Register));
             UserDialogs.Instance.HideLoading();
 
             if (response == null)
