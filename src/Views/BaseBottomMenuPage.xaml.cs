@@ -61,10 +61,10 @@ namespace WellaZo.Views
                     // Stores where the sheet sits, from which the snap target is worked out.
                     y = bottomSheet.TranslationY;
 
-                    // Math.Min(0, 0 - 1000) is -1000, so a snap target never goes above -1000.
+                    // Math.Min(0, -1000) is -1000, so a snap target never goes above -1000.
                     // With Height 800, anchor 0.85 gives -680, and with Height 1200 it gives
                     // -1020, which is clamped to -1000.
-                    double state = Math.Max(Math.Min(0, 0 - 1000), -Math.Abs(getClosestLockState(e.TotalY + y)));
+                    double state = Math.Max(Math.Min(0, -1000), -Math.Abs(getClosestLockState(e.TotalY + y)));
 
                     // Direction only picks the easing; the target is the same either way.
                     if (isSwipeUp(e))
@@ -118,7 +118,7 @@ namespace WellaZo.Views
 
             // This also updates menuIsOpen, so calling it changes the toggle state. Anchor 0
             // counts as closed.
-            menuIsOpen = currentIndex == 0 ? false : true;
+            menuIsOpen = currentIndex != 0;
 
             return coordinate;
         }
@@ -130,7 +130,7 @@ namespace WellaZo.Views
 
         void dismissBottomSheet()
         {
-            double state = Math.Max(Math.Min(0, 0 - 1000), -Math.Abs(getProportionCoordinate(0.00)));
+            double state = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0.00)));
 
             bottomSheet.TranslateTo(bottomSheet.X, state, 450, Easing.SpringOut);
             y = state;
@@ -140,7 +140,7 @@ namespace WellaZo.Views
 
         void openBottomSheet()
         {
-            double state = Math.Max(Math.Min(0, 0 - 1000), -Math.Abs(getProportionCoordinate(0.5)));
+            double state = Math.Max(Math.Min(0, -1000), -Math.Abs(getProportionCoordinate(0.5)));
 
             bottomSheet.TranslateTo(bottomSheet.X, state, 150, Easing.SpringIn);
             y = state;
