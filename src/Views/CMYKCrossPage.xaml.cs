@@ -195,14 +195,14 @@ namespace WellaZo.Views
             double[] locks = new double[] { 0, .5, .85 };
             // Height is the page height; the sheet itself is laid out at 0.9 of it with its full
             // height.
-            double precentageMoved = Math.Abs(TranslationY) / Height;
+            double fractionMoved = Math.Abs(TranslationY) / Height;
 
             double currentClosest = 10000;
             int currentClosestIndex = 0;
 
             for (int i = 0; i < locks.Length; i++)
             {
-                double distance = Math.Abs(locks[i] - precentageMoved);
+                double distance = Math.Abs(locks[i] - fractionMoved);
                 if (distance < currentClosest)
                 {
                     currentClosest = distance;
@@ -238,9 +238,9 @@ namespace WellaZo.Views
         void openBottomSheet()
         {
             // Raises the sheet to half the page height, the middle lock.
-            double first = Math.Max((Math.Min(0, -1000)), -Math.Abs(getProportionCoordinate(.5)));
-            bottomSheet.TranslateTo(bottomSheet.X, first, 150, Easing.SpringIn);
-            y = first;
+            double opened = Math.Max((Math.Min(0, -1000)), -Math.Abs(getProportionCoordinate(.5)));
+            bottomSheet.TranslateTo(bottomSheet.X, opened, 150, Easing.SpringIn);
+            y = opened;
             menuIsOpen = true;
         }
 

@@ -154,15 +154,15 @@ namespace WellaZo.Views
             var ratio = Math.Abs(TranslationY) / Height;
 
             // Start value far above any reachable delta so the first state is always taken.
-            var deltas = 10000d;
+            var closestDelta = 10000d;
             var state = 0;
 
             for (var i = 0; i < states.Length; i++)
             {
                 var delta = Math.Abs(states[i] - ratio);
-                if (delta < deltas)
+                if (delta < closestDelta)
                 {
-                    deltas = delta;
+                    closestDelta = delta;
                     state = i;
                 }
             }

@@ -136,7 +136,7 @@ namespace WellaZo.Views
             // state.
             var ratio = Math.Abs(TranslationY) / Height;
             var compDist = 10000.0;
-            var min = 0;
+            var closestIndex = 0;
 
             for (int i = 0; i < lockStates.Length; i++)
             {
@@ -144,19 +144,19 @@ namespace WellaZo.Views
                 if (dist < compDist)
                 {
                     compDist = dist;
-                    min = i;
+                    closestIndex = i;
                 }
             }
 
-            var target = lockStates[min];
+            var target = lockStates[closestIndex];
 
-            var tmp = getProportionCoordinate(target);
+            var coordinate = getProportionCoordinate(target);
 
             // Only the first lock state counts as closed; the half and 0.85 states both mark the
             // menu as open, so the hamburger button then dismisses it.
-            menuIsOpen = min == 0 ? false : true;
+            menuIsOpen = closestIndex != 0;
 
-            return tmp;
+            return coordinate;
         }
         public double getProportionCoordinate(double proportion)
         {

@@ -114,25 +114,25 @@ namespace WellaZo.Views
 			var locks = new double[] { 0.0, 0.5, 0.85 };
 			// Converts the offset into a fraction of the page height, then snaps to the nearest
 			// lock: 0, 0.5 or 0.85. A tie keeps the earlier lock because the comparison is strict.
-			double result = (Math.Abs(TranslationY) / Height);
+			double fraction = (Math.Abs(TranslationY) / Height);
 
-			double previous = 10000;
-			int previousIndex = 0;
+			double closest = 10000;
+			int closestIndex = 0;
 			for (int i = 0; i < locks.Length; ++i)
 			{
-				var current = Math.Abs(locks[i] - result);
-				if (current < previous)
+				var current = Math.Abs(locks[i] - fraction);
+				if (current < closest)
 				{
-					previous = current;
-					previousIndex = i;
+					closest = current;
+					closestIndex = i;
 				}
 			}
-			var proportion = locks[previousIndex];
+			var proportion = locks[closestIndex];
 			var returnValue = getProportionCoordinate(proportion);
 
 			// Side effect: any lock other than 0 marks the menu as open, so MenuButton_Clicked
 			// toggles correctly after a drag.
-			menuIsOpen = previousIndex != 0;
+			menuIsOpen = closestIndex != 0;
 			return returnValue;
 		}
 

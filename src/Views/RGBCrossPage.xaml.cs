@@ -168,32 +168,32 @@ namespace WellaZo.Views
 
             // Example: a drag ending at -380 on Height 800 gives 0.475, and the nearest state is
             // 0.5.
-            var dimension = Math.Abs(TranslationY) / Height; // Finds the pixel offset given as a percentage of the screen.
+            var fraction = Math.Abs(TranslationY) / Height; // Finds the pixel offset given as a percentage of the screen.
 
             var distance = 10000.0; //Start out with a very large value for finding the closest value.
 
-            var proportion = 0; //Index of the closest value in the states array.
+            var closestIndex = 0; //Index of the closest value in the states array.
 
 
             for (int i = 0; i < states.Length; i++)
             {
-                var calc = Math.Abs(states[i] - dimension);  //Calculate the distance that we are from the closest state.
+                var calc = Math.Abs(states[i] - fraction);  //Calculate the distance that we are from the closest state.
                 if (calc < distance)
                 {
                     distance = calc;
-                    proportion = i;
+                    closestIndex = i;
                 }
             }
 
-            var temp = states[proportion]; //State percentage where we need to lock off to.
+            var closestState = states[closestIndex]; //State percentage where we need to lock off to.
 
-            var calculate = getProportionCoordinate(temp);
+            var coordinate = getProportionCoordinate(closestState);
 
             // This is a side effect of the lookup. Callers that only need the coordinate still
             // change menuIsOpen.
-            menuIsOpen = proportion != 0;
+            menuIsOpen = closestIndex != 0;
 
-            return calculate;
+            return coordinate;
         }
 
         public double getProportionCoordinate(double proportion) 
